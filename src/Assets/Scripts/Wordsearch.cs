@@ -905,6 +905,7 @@ public class Wordsearch : MonoBehaviour
                 GenerateWordSearch(GridWidth, GridHeight);
                 _targetScore = 0;
                 Score = 0;
+                ScoreText.GetComponent<Text>().text = "0";
                 _lastFoundWordTime = Time.realtimeSinceStartup;
             }
 

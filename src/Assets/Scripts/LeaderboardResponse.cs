@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class LeaderboardResponse
+{
+    public RankData[] Values;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class RankResponse
+{
+    public string Rank;
+    public RankData[] Close;
+}

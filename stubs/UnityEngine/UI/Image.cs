@@ -1,0 +1,7 @@
+// Stand-in for Unity UI's Image.
+namespace UnityEngine.UI
+{
+    public class Image : Graphic
+    {
+    }
+}
