@@ -50,10 +50,9 @@ public static class Game
                     }
 
                     break;
-                case "drag" when at.Length == 4 && Letter(at[0], at[1]) != null && Letter(at[2], at[3]) != null:
-                    LetterInput from = Letter(at[0], at[1]);
+                case "drag" when at.Length == 4 && Letter(at[0], at[1]) is LetterInput from && Letter(at[2], at[3]) is LetterInput to:
                     from.OnBeginDrag(new PointerEventData());
-                    Letter(at[2], at[3]).OnPointerEnter(new PointerEventData());
+                    to.OnPointerEnter(new PointerEventData());
                     from.OnEndDrag(new PointerEventData());
                     break;
                 default:

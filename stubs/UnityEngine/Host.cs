@@ -154,7 +154,7 @@ namespace UnityEngine
 
         private static void DestroyNow(GameObject gameObject)
         {
-            if (gameObject.transform.parent == null ? !Roots.Remove(gameObject.transform) : !gameObject.transform.parent.Children.Remove(gameObject.transform))
+            if (!(gameObject.transform.parent?.Children ?? Roots).Remove(gameObject.transform))
             {
                 return;
             }
