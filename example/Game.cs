@@ -123,14 +123,14 @@ public static class Game
         }
     }
 
-    private static LetterInput Letter(int row, int column)
+    public static LetterInput Letter(int row, int column)
     {
         return column >= 0 && column < Scenes.GridWidth && row >= 0
             ? Host.ActiveObjects().Select(o => o.GetComponent<LetterInput>()).FirstOrDefault(l => l != null && l.Id == column + row * Scenes.GridWidth)
             : null;
     }
 
-    private static T Find<T>() where T : class
+    public static T Find<T>() where T : class
     {
         return Host.ActiveObjects().Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
     }

@@ -30,12 +30,12 @@ public class AfterRoundTests : Play
     public void TheScrollViewTakesTheCanvasHeightAndShowsLeadersOnlyWhenTallEnough()
     {
         AfterRound(1, 1080, 1920);
-        Assert.Equal(1920f - 600f - 40f, Find<ScrollHeight>().GetComponent<RectTransform>().sizeDelta.y);
-        Assert.True(Find<ScrollHeight>().Leaders.activeSelf);
+        Assert.Equal(1920f - 600f - 40f, Game.Find<ScrollHeight>().GetComponent<RectTransform>().sizeDelta.y);
+        Assert.True(Game.Find<ScrollHeight>().Leaders.activeSelf);
 
         AfterRound(1, 800, 480);
-        Assert.Equal(480f - 600f, Find<ScrollHeight>().GetComponent<RectTransform>().sizeDelta.y);
-        Assert.False(Find<ScrollHeight>().Leaders.activeSelf);
+        Assert.Equal(480f - 600f, Game.Find<ScrollHeight>().GetComponent<RectTransform>().sizeDelta.y);
+        Assert.False(Game.Find<ScrollHeight>().Leaders.activeSelf);
     }
 
     [Fact]

@@ -37,9 +37,9 @@ public abstract class Play : IDisposable
         _server?.Stop();
     }
 
-    protected static Wordsearch Grid => Find<Wordsearch>();
+    protected static Wordsearch Grid => Game.Find<Wordsearch>();
 
-    protected static ScoreManager Manager => Find<ScoreManager>();
+    protected static ScoreManager Manager => Game.Find<ScoreManager>();
 
     protected void StartServer()
     {
@@ -87,13 +87,8 @@ public abstract class Play : IDisposable
 
     protected static void EndRound()
     {
-        Until(() => Find<AfterRound>() != null, 1f / 3f);
+        Until(() => Game.Find<AfterRound>() != null, 1f / 3f);
         Game.Frame(0.1f);
-    }
-
-    protected static T Find<T>() where T : class
-    {
-        return Host.ActiveObjects().Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
     }
 
     protected static GameObject Named(string name)
@@ -108,7 +103,7 @@ public abstract class Play : IDisposable
 
     protected static string LetterAt(int row, int column)
     {
-        return Host.ActiveObjects().Select(o => o.GetComponent<LetterInput>()).First(l => l != null && l.Id == column + row * 11).GetComponent<Text>().text;
+        return Game.Letter(row, column).GetComponent<Text>().text;
     }
 
     protected static void FindWord(Word word)

@@ -49,12 +49,12 @@ public class RoundTests : Play
     public void ADragSelectsTheLettersOnItsLineAndANonWordIsCleared(int row, int column, int toRow, int toColumn, int endRow, int endColumn)
     {
         Start();
-        LetterInput start = Find<Wordsearch>().GetComponentsInChildren<LetterInput>()[column + row * 11];
+        LetterInput start = Game.Letter(row, column);
         int length = Math.Max(Math.Abs(endRow - row), Math.Abs(endColumn - column));
         string line = string.Concat(Enumerable.Range(0, length + 1).Select(i => LetterAt(row + i * Math.Sign(endRow - row), column + i * Math.Sign(endColumn - column))));
 
         start.OnBeginDrag(null);
-        Find<Wordsearch>().GetComponentsInChildren<LetterInput>()[toColumn + toRow * 11].OnPointerEnter(null);
+        Game.Letter(toRow, toColumn).OnPointerEnter(null);
         Assert.Equal(line, Shown("LettersSelectedText"));
         Assert.Single(GameObject.FindGameObjectsWithTag("Line"));
 
@@ -152,11 +152,11 @@ public class RoundTests : Play
 
         Game.Command("next");
         Frames(20);
-        Assert.NotNull(Find<AfterRound>());
+        Assert.NotNull(Game.Find<AfterRound>());
         Assert.Equal(0f, Named("ButtonText").GetComponent<Text>().color.a);
 
         Frames(12);
-        Assert.True(Find<Button>().enabled);
+        Assert.True(Game.Find<Button>().enabled);
         Assert.True(Named("ButtonText").GetComponent<Text>().color.a > 0f);
         Game.Command("next");
         Until(() => Grid != null);
@@ -167,6 +167,6 @@ public class RoundTests : Play
 
     private static string Letters()
     {
-        return string.Concat(Find<Wordsearch>().GetComponentsInChildren<Text>().Select(t => t.text));
+        return string.Concat(Game.Find<Wordsearch>().GetComponentsInChildren<Text>().Select(t => t.text));
     }
 }

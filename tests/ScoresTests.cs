@@ -77,7 +77,7 @@ public class ScoresTests : Play
         EndRound();
 
         Until(() => !Named("LoadingSpinner")?.activeSelf ?? true);
-        Assert.NotEqual(0f, Find<Leaderboard>().LoadingSpinner.GetComponent<RectTransform>().localEulerAngles.z);
+        Assert.NotEqual(0f, Game.Find<Leaderboard>().LoadingSpinner.GetComponent<RectTransform>().localEulerAngles.z);
         GameObject[] rows = Host.ActiveObjects().Where(o => o.name == "Row").ToArray();
         string[] shown = rows.Select(r => string.Join(" | ", r.GetComponentsInChildren<Text>().Select(t => t.text))).ToArray();
         Assert.Equal(14, rows.Length);
@@ -88,7 +88,7 @@ public class ScoresTests : Play
         Assert.False(rows[12].transform.GetChild(0).gameObject.activeSelf);
 
         Frames(30);
-        Assert.True(Find<ScrollRect>().verticalNormalizedPosition < 0.5f);
+        Assert.True(Game.Find<ScrollRect>().verticalNormalizedPosition < 0.5f);
     }
 
     [Fact]
