@@ -39,17 +39,17 @@ while (true)
         shown = screen;
     }
 
+    if (ended && commands.IsEmpty)
+    {
+        return;
+    }
+
     while (commands.TryDequeue(out string command))
     {
         if (!Game.Command(command))
         {
             return;
         }
-    }
-
-    if (ended && commands.IsEmpty)
-    {
-        return;
     }
 
     Thread.Sleep(33);

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -46,6 +47,7 @@ public class RoundTests : Play
     [InlineData(5, 5, 6, 1, 5, 1)]
     [InlineData(5, 5, 7, 2, 8, 2)]
     [InlineData(1, 5, 0, 3, 0, 4)]
+    [InlineData(14, 8, 15, 10, 15, 9)]
     public void ADragSelectsTheLettersOnItsLineAndANonWordIsCleared(int row, int column, int toRow, int toColumn, int endRow, int endColumn)
     {
         Start();
@@ -120,6 +122,23 @@ public class RoundTests : Play
         Game.Frame(7201f);
         Assert.NotEqual(letters, Letters());
         Assert.Equal("0", Shown("ScoreText"));
+    }
+
+    [Fact]
+    public void TheExampleShowsWhatTheLastPipedCommandDidBeforeItEnds()
+    {
+        using var example = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true });
+        string line, firstRow = null;
+
+        while (!(line = example.StandardOutput.ReadLine()).StartsWith("TimerText: 5"))
+        {
+            firstRow = line.StartsWith("   0 ") ? line : firstRow;
+        }
+
+        example.StandardInput.Write("key r\n");
+        example.StandardInput.Close();
+        string lastRow = example.StandardOutput.ReadToEnd().Split('\n').Last(l => l.StartsWith("   0 "));
+        Assert.NotEqual(firstRow, lastRow);
     }
 
     [Fact]

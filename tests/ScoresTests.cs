@@ -97,9 +97,10 @@ public class ScoresTests : Play
         Start();
         FindWord(Grid.WordList[0]);
         EndRound();
+        Until(() => Named("LoadingSpinner") == null);
 
         string[] log = File.ReadAllLines("Player.log");
-        int requests = log.Count(l => l.StartsWith("https://scores.example/api/"));
+        int requests = log.Count(l => l.StartsWith("https://"));
         Assert.All(new[] { "seed", "scores", "scores/<player>", "scores/leaderboard/<player>" }, r => Assert.Contains("https://scores.example/api/" + r, log));
         Assert.InRange(log.Count(l => l.StartsWith("Connection refused")), requests - 1, requests);
         Assert.Equal("Words Found: 1", Shown("FoundText"));

@@ -33,7 +33,7 @@ public class Leaderboard : MonoBehaviour
         _playerName = PlayerPrefs.GetString("PlayerName");
         _playerHash = PlayerPrefs.GetString("PlayerHash");
 
-        if (_scoreManager.Leaderboard.FirstOrDefault(o => o.Id == _playerHash).Score < _scoreManager.Score)
+        if ((_scoreManager.Leaderboard.FirstOrDefault(o => o.Id == _playerHash)?.Score ?? -1) < _scoreManager.Score)
         {
             _loading = true;
             StartCoroutine("UpdateLeaderboard");
@@ -137,6 +137,8 @@ public class Leaderboard : MonoBehaviour
         if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error);
+            DisplayLeaderboard();
+            _loading = false;
         }
         else
         {

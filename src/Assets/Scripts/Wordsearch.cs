@@ -163,7 +163,7 @@ public class Wordsearch : MonoBehaviour
                 }
                 else if (difference.x < 0 && difference.y < 0)
                 {
-                    if (enteringPoint.x + footprint >= GridWidth - 1)
+                    if (enteringPoint.x + footprint > GridWidth - 1)
                     {
                         footprint = GridWidth - 1 - enteringPoint.x;
                     }
