@@ -65,16 +65,16 @@ public class Leaderboard : MonoBehaviour
 
             prevRank = (int.Parse(item.Rank.Substring(0, item.Rank.Length - 2)));
             output += item.Rank + " : " + item.Name + " : " + item.Score + "\n";
-            GameObject rowTwo = Instantiate(LeaderboardRowPrefab, transform, false);
-            var rowElementsTwo = rowTwo.GetComponentsInChildren<Text>();
+            GameObject itemRow = Instantiate(LeaderboardRowPrefab, transform, false);
+            var itemRowElements = itemRow.GetComponentsInChildren<Text>();
 
-            rowElementsTwo[0].text = item.Rank;
-            rowElementsTwo[1].text = item.Name;
-            rowElementsTwo[2].text = item.Score.ToString();
+            itemRowElements[0].text = item.Rank;
+            itemRowElements[1].text = item.Name;
+            itemRowElements[2].text = item.Score.ToString();
 
             if (item.Id == _playerHash)
             {
-                rowTwo.transform.GetChild(0).gameObject.SetActive(true);
+                itemRow.transform.GetChild(0).gameObject.SetActive(true);
                 if (count > 10)
                 {
                     _targetScrollPosition = Mathf.Max(1 - (float)count / (float)_scoreManager.Leaderboard.Count - 0.2f, 0f);

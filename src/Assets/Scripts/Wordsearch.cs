@@ -50,7 +50,7 @@ public class Wordsearch : MonoBehaviour
     private static SHA256 _shaHash;
 
     private ScoreManager _scoreManager;
-    private float _timeSinceStart;
+    private float _startTime;
     private float _targetScore;
     private bool _foundWord;
     private string _foundWordText;
@@ -629,7 +629,7 @@ public class Wordsearch : MonoBehaviour
         RankText.GetComponent<Text>().text = _scoreManager.Rank;
         LeadersText.GetComponent<Text>().text = string.Empty;
         _lastFoundWordTime = Time.realtimeSinceStartup;
-        _timeSinceStart = Time.time;
+        _startTime = Time.time;
         GenerateWordSearch(GridWidth, GridHeight);
     }
 
@@ -820,11 +820,11 @@ public class Wordsearch : MonoBehaviour
 
             if (word == null)
             {
-                var possibleWords2 = originalWordList.Where(i => i.Length <= nextSlot.Count).ToList();
+                var possibleOriginalWords = originalWordList.Where(i => i.Length <= nextSlot.Count).ToList();
 
-                if (possibleWords2.Any())
+                if (possibleOriginalWords.Any())
                 {
-                    word = possibleWords2[Random.Range(0, possibleWords2.Count)];
+                    word = possibleOriginalWords[Random.Range(0, possibleOriginalWords.Count)];
                 }
             }
 
@@ -839,9 +839,9 @@ public class Wordsearch : MonoBehaviour
                     grid[point.X, point.Y] = word[i].ToString();
                     wordIds.Add(point.Y + point.X * gridWidth);
 
-                    List<List<GridPoint>> point1 = emptySlots.Where(o => o.Any(l => l.X == point.X && l.Y == point.Y)).ToList();
+                    List<List<GridPoint>> slotsWithPoint = emptySlots.Where(o => o.Any(l => l.X == point.X && l.Y == point.Y)).ToList();
 
-                    foreach (var list in point1)
+                    foreach (var list in slotsWithPoint)
                     {
                         if (list.First().X == point.X && list.First().Y == point.Y)
                         {
@@ -854,11 +854,11 @@ public class Wordsearch : MonoBehaviour
                         else
                         {
                             var index = list.FindIndex(o => o.X == point.X && o.Y == point.Y);
-                            var point1List = list.Take(index).ToList();
-                            var point2List = list.Skip(index + 1).ToList();
+                            var slotBeforePoint = list.Take(index).ToList();
+                            var slotAfterPoint = list.Skip(index + 1).ToList();
                             emptySlots.Remove(list);
-                            emptySlots.Add(point1List);
-                            emptySlots.Add(point2List);
+                            emptySlots.Add(slotBeforePoint);
+                            emptySlots.Add(slotAfterPoint);
                         }
                     }
                 }
@@ -947,7 +947,7 @@ public class Wordsearch : MonoBehaviour
                 ScoreText.GetComponent<Text>().text = $"{Mathf.CeilToInt(Score)}";
             }
 
-            Timer = TimeAmount - (int) (Time.time - _timeSinceStart);
+            Timer = TimeAmount - (int) (Time.time - _startTime);
 
             if (Timer <= 0)
             {
