@@ -13,12 +13,10 @@ public class AdManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        Vector2 size = new Vector2(Screen.currentResolution.width, Screen.currentResolution.height);
-        
         Advertisement.Initialize("YOUR_GAME_ID", false);
 
         GameObject gameManager = GameObject.FindGameObjectWithTag("ScoreManager");
-        if (size.y > 500 && gameManager != null && gameManager.GetComponent<ScoreManager>().Round > 1)
+        if (Screen.currentResolution.height > 500 && gameManager != null && gameManager.GetComponent<ScoreManager>().Round > 1)
         {
             _disable = false;
             _showing = true;

@@ -77,7 +77,7 @@ public class Leaderboard : MonoBehaviour
                 itemRow.transform.GetChild(0).gameObject.SetActive(true);
                 if (count > 10)
                 {
-                    _targetScrollPosition = Mathf.Max(1 - (float)count / (float)_scoreManager.Leaderboard.Count - 0.2f, 0f);
+                    _targetScrollPosition = Mathf.Max(1 - (float)count / _scoreManager.Leaderboard.Count - 0.2f, 0f);
                     _scrollDown = true;
                     _timeToScroll = Time.time + 2f;
                     Debug.Log(_targetScrollPosition);

@@ -43,9 +43,7 @@ public class ScoreManager : MonoBehaviour
             value = 0.9f - Random.Range(0.0f, 0.05f);
         }
 
-        var color = Color.HSVToRGB(hue, saturation, value);
-
-        Theme = color;
+        Theme = Color.HSVToRGB(hue, saturation, value);
         _previousHue = hue;
     }
 

@@ -6,8 +6,6 @@ public class ScrollHeight : MonoBehaviour
     public float Offset = 40f;
 
     private void Start() {
-        Vector2 size = new Vector2(Screen.currentResolution.width, Screen.currentResolution.height);
-
         float height = Canvas.GetComponent<RectTransform>().sizeDelta.y + GetComponent<RectTransform>().anchoredPosition.y;
         if (height > 100) { 
             height -= Offset; 

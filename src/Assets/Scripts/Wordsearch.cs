@@ -198,8 +198,7 @@ public class Wordsearch : MonoBehaviour
 
             EndPostion = position;
             EndPostion.z = 1;
-            Vector3 diff = StartPostion - EndPostion;
-            DraggedLine.SetPosition(1, StartPostion - diff);
+            DraggedLine.SetPosition(1, EndPostion);
             EndId = id;
 
             Vector2 startPos = new Vector2(StartId % GridWidth, (StartId - StartId % GridWidth) / GridWidth);
@@ -1034,8 +1033,7 @@ public class Wordsearch : MonoBehaviour
         else
         {
             Debug.Log("Rank Updated!");
-            var json = www.downloadHandler.text;
-            RankResponse rankResponse = JsonUtility.FromJson<RankResponse>(json);
+            RankResponse rankResponse = JsonUtility.FromJson<RankResponse>(www.downloadHandler.text);
 
             if (rankResponse != null)
             {
@@ -1088,9 +1086,7 @@ public class Wordsearch : MonoBehaviour
         else
         {
             Debug.Log("Leaderboard Updated!");
-            var json = www.downloadHandler.text;
-            var leaderboard = JsonUtility.FromJson<LeaderboardResponse>(json);
-            var data = leaderboard.Values.ToList();
+            var data = JsonUtility.FromJson<LeaderboardResponse>(www.downloadHandler.text).Values.ToList();
             var playerHash = GetSha256Hash(PlayerId.ToString());
 
             if (!data.Any(i => i.Id == playerHash))
