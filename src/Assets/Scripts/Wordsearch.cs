@@ -190,7 +190,7 @@ public class Wordsearch : MonoBehaviour
                     enteringPoint.y += footprint;
                 }
 
-                float index = enteringPoint.x + enteringPoint.y * 11f;
+                float index = enteringPoint.x + enteringPoint.y * GridWidth;
                 Letter nextLetter = Letters.First(i => i.Id == index);
                 position = nextLetter.Position;
                 id = (int) index;
